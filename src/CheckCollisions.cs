@@ -51,7 +51,7 @@ public class CheckCollisions : MonoBehaviour
                     borrowedCols = new Collider[otherCollider.Length];
                     for(int i = 0; i < otherCollider.Length; i++)
                     {
-                        borrowedCols[i] = gameObject.AddComponent<Collider>(otherCollider[i]);
+                        borrowedCols[i] = CopyCol(otherCollider[i], gameObject);
                     }
                 }
             }else
