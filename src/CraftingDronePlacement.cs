@@ -427,10 +427,9 @@ public class CraftingDronePlacement : MonoBehaviour
         if(objectToUpgrade != null && !canPlace)
         {
             PlacementData pd = currentData;
-            // Complexity is given back before the layer check, even when the return below then
-            // skips the sale.
-            complexity -= pd.complexity;
             if(objectToUpgrade.layer != LayerMask.NameToLayer("Placeables")){return;}
+            // Complexity is given back only once the sale goes ahead.
+            complexity -= pd.complexity;
             CalculateSellAmmount(pd);
             currency.Add(selectionSellAmount, objectToUpgrade.transform);
             Destroy(objectToUpgrade);

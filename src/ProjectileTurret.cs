@@ -94,9 +94,10 @@ public class ProjectileTurret : PlacementFunctionality
 
     public override GameObject Fire()
     {
-        // The point index is read before it is advanced, so the lifespan below uses the next
-        // barrel's offset, not the one that fired.
+        // The firing barrel's offset is read before the index is advanced, so the lifespan below
+        // uses the barrel that fired.
         GameObject proj = Instantiate(projectile, shootPoint[pointIndex].position, Quaternion.LookRotation(targetDir, Vector3.up));
+        Vector3 shootPointLocalPos = shootPoint[pointIndex].localPosition;
         IncrementPointIndex();
         // Random yaw spread within ±half of inaccuracyAngle degrees.
         proj.transform.Rotate(Vector3.up, Random.Range(-.5f, .5f) * inaccuracyAngle);
@@ -108,7 +109,6 @@ public class ProjectileTurret : PlacementFunctionality
 
         if (!projScript.overrideLifespan)                   // unless lifespan is overwriten by BaseProjectile script
         {
-            Vector3 shootPointLocalPos = shootPoint[pointIndex].localPosition;
             shootPointLocalPos.y = 0;
 
             //compare distance from cannon (local) pos to find amount of distance the Projectile would need to travel to get to the rimrange
