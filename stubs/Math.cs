@@ -21,10 +21,7 @@ namespace UnityEngine
 
         public Vector2 normalized => magnitude < 1e-5f ? zero : new Vector2(x / magnitude, y / magnitude);
 
-
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
     }
 
     /// <summary>A 3D vector of floats, with Unity's left-handed axes (x right, y up, z forward).</summary>
@@ -96,13 +93,16 @@ namespace UnityEngine
             return dir * (la + (lb - la) * t);
         }
 
-        /// <summary>A unit vector perpendicular to the given non-zero vector.</summary>
+        /// <summary>
+        /// A unit vector perpendicular to the given non-zero vector, horizontal where it can be, so
+        /// that a turn about face on the ground stays on the ground.
+        /// </summary>
         internal static Vector3 AnyPerpendicular(Vector3 v)
         {
-            Vector3 p = Cross(v, right);
+            Vector3 p = Cross(v, up);
             if (p.sqrMagnitude < 1e-6f * v.sqrMagnitude)
             {
-                p = Cross(v, up);
+                p = Cross(v, right);
             }
             return p.normalized;
         }
@@ -251,8 +251,6 @@ namespace UnityEngine
             return new Quaternion((m02 + m20) / s2, (m12 + m21) / s2, 0.25f * s2, (m10 - m01) / s2);
         }
 
-        public override string ToString()
-            => string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
     }
 
     /// <summary>Float maths helpers.</summary>
@@ -319,9 +317,6 @@ namespace UnityEngine
             t = Mathf.Clamp01(t);
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
-
-        public override string ToString()
-            => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
     }
 
     /// <summary>An RGBA colour with byte channels in 0..255.</summary>
