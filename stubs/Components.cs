@@ -61,16 +61,14 @@ namespace UnityEngine
     /// </summary>
     public class Camera : Behaviour
     {
-        [SerializeField] private float verticalFieldOfView = 60f;
-
-        public float fieldOfView { get { return verticalFieldOfView; } set { verticalFieldOfView = value; } }
+        private const float verticalFieldOfView = 60f;
 
         public static Camera main
         {
             get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled); }
         }
 
-        private float FocalLength()
+        private static float FocalLength()
         {
             return Screen.height / 2f / Mathf.Tan(verticalFieldOfView * Mathf.Deg2Rad / 2f);
         }

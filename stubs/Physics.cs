@@ -78,7 +78,10 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 velocity { get { return bodyVelocity; } set { bodyVelocity = value; } }
+        public Vector3 velocity
+        {
+            get { return bodyVelocity; }
+        }
 
         public Vector3 position
         {
