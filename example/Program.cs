@@ -50,13 +50,13 @@ public static class Program
         switch (words[0])
         {
             case "hold":
-                InputSystem.SetControl(words[1], words.Length > 2 ? Value(words[2]) : new Vector2(1, 0));
+                Hold(words);
                 break;
             case "release":
                 InputSystem.ReleaseControl(words[1]);
                 break;
             case "tap":
-                InputSystem.SetControl(words[1], words.Length > 2 ? Value(words[2]) : new Vector2(1, 0));
+                Hold(words);
                 PlayerLoop.RunFrame();
                 InputSystem.ReleaseControl(words[1]);
                 // A frame with the control up, so that a next tap is a new press.
@@ -88,10 +88,18 @@ public static class Program
         }
     }
 
-    private static Vector2 Value(string text)
+    /// <summary>
+    /// Holds the named control at the given value: a button at 1, a stick or pointer at "x,y".
+    /// </summary>
+    private static void Hold(string[] words)
     {
-        float[] parts = text.Split(',').Select(p => float.Parse(p, CultureInfo.InvariantCulture)).ToArray();
-        return new Vector2(parts[0], parts.Length > 1 ? parts[1] : 0);
+        Vector2 value = new Vector2(1, 0);
+        if (words.Length > 2)
+        {
+            float[] parts = words[2].Split(',').Select(p => float.Parse(p, CultureInfo.InvariantCulture)).ToArray();
+            value = new Vector2(parts[0], parts.Length > 1 ? parts[1] : 0);
+        }
+        InputSystem.SetControl(words[1], value);
     }
 
     /// <summary>

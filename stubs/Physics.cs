@@ -217,18 +217,20 @@ namespace UnityEngine
 
         private static void Tell(Collider a, Collider b, string message)
         {
-            foreach (MonoBehaviour m in a.GetComponents<MonoBehaviour>())
+            TellOne(a, b, message);
+            TellOne(b, a, message);
+        }
+
+        /// <summary>
+        /// Sends the message to the enabled scripts on one collider's object, about the other collider.
+        /// </summary>
+        private static void TellOne(Collider receiver, Collider other, string message)
+        {
+            foreach (MonoBehaviour m in receiver.GetComponents<MonoBehaviour>())
             {
                 if (Object.Alive(m) && m.enabled)
                 {
-                    PlayerLoop.Invoke(m, message, b);
-                }
-            }
-            foreach (MonoBehaviour m in b.GetComponents<MonoBehaviour>())
-            {
-                if (Object.Alive(m) && m.enabled)
-                {
-                    PlayerLoop.Invoke(m, message, a);
+                    PlayerLoop.Invoke(m, message, other);
                 }
             }
         }
