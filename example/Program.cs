@@ -17,10 +17,15 @@ public static class Program
     public static void Main()
     {
         Application.quitting += () => quit = true;
+        // Pref lines before any other command are the operator's saved preferences, set before the menu loads.
+        string line;
+        while ((line = Console.ReadLine()) != null && line.TrimStart().StartsWith("pref "))
+        {
+            Run(line);
+        }
         Scenes.Load(Scenes.Menu);
         PlayerLoop.RunFrame();
-        string line;
-        while (!quit && (line = Console.ReadLine()) != null)
+        for (; !quit && line != null; line = Console.ReadLine())
         {
             Run(line);
         }
@@ -119,7 +124,7 @@ public static class Program
             Console.WriteLine("  text " + text.name + ": " + text.text.Replace("\n", " / "));
         }
         string[] ui = shown.Where(t => t.parent != null && Scenes.IsUI(t) && t.GetComponent<TextMeshProUGUI>() == null && t.GetComponent<Slider>() == null)
-            .Select(t => t.name).ToArray();
+            .Select(t => t.name + (t.GetComponent<Button>()?.interactable == false ? " (disabled)" : "")).ToArray();
         Console.WriteLine("  ui " + string.Join(", ", ui));
         foreach (Slider slider in Object.FindObjectsOfType<Slider>())
         {
