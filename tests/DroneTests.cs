@@ -38,7 +38,9 @@ public class DroneTests : GameTest
     [Fact]
     public void MouseAndGamepadAimFireProjectilesThatDamageEnemies()
     {
-        HealthHandler enemy = Dummy("Enemy", 5, -8);
+        // After a flight, so that the aim follows the drone, not its start.
+        Play("hold <Keyboard>/d", "wait 1.5", "release <Keyboard>/d", "wait 1");
+        HealthHandler enemy = Dummy("Enemy", Named("Drone").transform.position.x + 5, -8);
         Play("hold <Mouse>/position 700,300", "hold <Mouse>/leftButton", "wait 0.5");
         Assert.True(Cursor.visible);
         Assert.NotNull(Named("NumbersIcon"));
