@@ -117,14 +117,15 @@ public static class Program
         foreach (Transform t in shown.Where(t => t.parent == null && !Scenes.IsUI(t) && t.GetComponent<Camera>() == null && t.childCount + t.GetComponents<Component>().Length > 1))
         {
             HealthHandler health = t.GetComponent<HealthHandler>();
-            Console.WriteLine("  " + t.name + " at " + t.position + (health != null ? " health " + health.health : ""));
+            Console.WriteLine("  " + t.name + " at " + t.position + " facing " + Math.Round(t.rotation.eulerAngles.y) % 360 + Size(" scale ", t)
+                + (health != null ? " health " + health.health : "") + Parts(t));
         }
         foreach (TextMeshProUGUI text in Object.FindObjectsOfType<TextMeshProUGUI>().Where(t => t.enabled && t.text.Trim() != ""))
         {
             Console.WriteLine("  text " + text.name + ": " + text.text.Replace("\n", " / "));
         }
         string[] ui = shown.Where(t => t.parent != null && Scenes.IsUI(t) && t.GetComponent<TextMeshProUGUI>() == null && t.GetComponent<Slider>() == null)
-            .Select(t => t.name + (t.GetComponent<Button>()?.interactable == false ? " (disabled)" : "")).ToArray();
+            .Select(UIName).ToArray();
         Console.WriteLine("  ui " + string.Join(", ", ui));
         foreach (Slider slider in Object.FindObjectsOfType<Slider>())
         {
@@ -137,5 +138,31 @@ public static class Program
         {
             Console.WriteLine("  music volume " + music.GetComponent<AudioSource>().volume.ToString("0.00", CultureInfo.InvariantCulture));
         }
+    }
+
+    /// <summary>
+    /// The parts that draw under a world object, each with its material where it is not the plain one
+    /// and its size where that is not 1.
+    /// </summary>
+    private static string Parts(Transform t)
+    {
+        string[] parts = t.GetComponentsInChildren<Renderer>().Where(r => r.GetComponent<Renderer>() == r && r.gameObject != t.gameObject)
+            .Select(r => r.name + (r.material.name == "Plain" ? "" : " in " + r.material.name) + Size(" size ", r.transform)).ToArray();
+        return parts.Length > 0 ? " shows " + string.Join(", ", parts) : "";
+    }
+
+    private static string Size(string label, Transform t)
+    {
+        return t.lossyScale.x == 1 ? "" : label + t.lossyScale.x.ToString("0.##", CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>
+    /// A UI object's name, with an image's colour and a button that cannot be pressed marked.
+    /// </summary>
+    private static string UIName(Transform t)
+    {
+        RawImage image = t.GetComponent<RawImage>();
+        string colour = image == null ? "" : " (" + string.Join(",", new[] { image.color.r, image.color.g, image.color.b }.Select(c => Math.Round(c * 255))) + ")";
+        return t.name + colour + (t.GetComponent<Button>()?.interactable == false ? " (disabled)" : "");
     }
 }
