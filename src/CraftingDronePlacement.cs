@@ -295,8 +295,8 @@ public class CraftingDronePlacement : MonoBehaviour
     
     public void PrepareUpgrade(GameObject inputGameObject)
     {
-        // Values are refreshed only when the target changes, but the repair cost below is
-        // recalculated every frame because health can change.
+        // Values are refreshed here only when the target changes (an upgrade recalculates the sell
+        // amount itself), but the repair cost below is recalculated every frame because health can change.
         if(objectToUpgrade != inputGameObject)
         {
             ResetValues();
@@ -346,6 +346,7 @@ public class CraftingDronePlacement : MonoBehaviour
                 if(currency.TryRemove(pd.upgradeCosts[pf.level-1], objectToUpgrade.transform))
                 {
                 pf.LevelUp();
+                CalculateSellAmmount(currentData);
                 UpdateUpgradeUI(false);
                 ForceDisplayChange(upgradeDisplay, currentData);
                 }else

@@ -144,6 +144,14 @@ public class DroneTests : GameTest
         Assert.Equal(0, Drone.complexity);
         Assert.Null(Named("Deflector(Clone)"));
         Assert.Contains(Object.FindObjectsOfType<TMPro.TextMeshProUGUI>(), t => t.text == "<#00FF00>+12");
+
+        // After an upgrade, the shown amount is what the sale then pays: half of 60 + 40.
+        Place(1, 1, "Cannon");
+        Play("tap <Keyboard>/space");
+        Assert.Equal("50", Text("sellAmountText"));
+        int before = Materials;
+        Play("tap <Keyboard>/leftCtrl");
+        Assert.Equal(before + 50, Materials);
     }
 
     [Fact]
