@@ -88,8 +88,9 @@ public class AudioManager : MonoBehaviour
         {
             try{
             Sound s = System.Array.Find(sounds, sound => sound.name == soundName);
-            // The queue holds at most 16 entries; later requests are dropped until it drains.
-            if(queue.Count < 16){queue.Add(s);}
+            // The queue holds at most 16 entries; later requests are dropped until it drains. A name
+            // with no sound queues nothing.
+            if(s != null && queue.Count < 16){queue.Add(s);}
             }catch{}
         }
     }
@@ -106,7 +107,7 @@ public class AudioManager : MonoBehaviour
             queue[0].source.pitch += Random.Range(-queue[0].pitchRandomness,queue[0].pitchRandomness);
             queue[0].source.Play();
             queue[0].source.pitch = clipPitch;
-            // An empty queue or a null entry throws here, and the catch leaves the loop running.
+            // An empty queue throws at the first read above, and the catch leaves the loop running.
             queue.Remove(queue[0]);
             }catch{}
             }

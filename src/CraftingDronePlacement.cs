@@ -504,7 +504,7 @@ public class CraftingDronePlacement : MonoBehaviour
         // stays inactive.
         placed.GetComponent<ComponentActivation>().ActivateComponents();
         if(placed.layer == LayerMask.NameToLayer("Placeables")){
-        currentFunctionality.UpdateRangeRingSize();
+        placed.GetComponent<PlacementFunctionality>().UpdateRangeRingSize();
         }
     }
 }

@@ -66,7 +66,7 @@ public class DroneFiring : ProjectileTurret
 
             dPadIcon.SetActive(false);
             aToPlace.SetActive(false);
-            bToBack.SetActive(true);
+            bToBack.SetActive(false);
             startToPause.SetActive(false);
             aToUpgrade.SetActive(false);
             xToRepair.SetActive(false);

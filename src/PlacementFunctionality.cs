@@ -201,8 +201,8 @@ public class PlacementFunctionality : MonoBehaviour
 
         if(potentialTargets != null && potentialTargets.Length > 0)
         {
-            // Starts one unit past the range so the first collider in the sphere is always taken.
-            float closest = range[level - 1] + 1;
+            // Starts above any distance so the first collider in the sphere is always taken.
+            float closest = float.MaxValue;
 
             foreach (Collider coll in potentialTargets)
             {

@@ -15,6 +15,7 @@ public class SimpleEnemyAttacking : MonoBehaviour
     HealthHandler healthH;
     bool attacking = false;
     Coroutine attCoroutine;
+    GameObject attackTarget;
 
     void Start()
     {
@@ -38,6 +39,7 @@ public class SimpleEnemyAttacking : MonoBehaviour
     public void BeginAttack(GameObject other, HealthHandler hh)
     {
         attacking = true;
+        attackTarget = other;
         movement.moving = false;
 
         // A self-destructing enemy hits once, counts toward the kill count itself and is destroyed
@@ -62,8 +64,8 @@ public class SimpleEnemyAttacking : MonoBehaviour
 
     void OnTriggerExit(Collider other)
     {
-        // Leaving of any attackable collider ends the attack, not only the one being attacked.
-        if (attackableLayers == (attackableLayers | 1 << other.gameObject.layer) && attacking)
+        // Only the target being attacked leaving ends the attack.
+        if (attackableLayers == (attackableLayers | 1 << other.gameObject.layer) && attacking && other.gameObject == attackTarget)
         {
             StopAttacking();
         }

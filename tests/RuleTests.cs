@@ -105,9 +105,10 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void SoundQueueHoldsAtMostSixteenAndPlaysOnePerTick()
+    public void SoundQueueSkipsUnknownNamesHoldsAtMostSixteenAndPlaysOnePerTick()
     {
         AudioManager audio = Find<AudioManager>();
+        audio.QueueSound("NoSuchSound");
         for (int i = 0; i < 20; i++)
         {
             audio.QueueSound("Shoot");

@@ -69,6 +69,14 @@ public class WorldTests : GameTest
         Assert.Equal(86, baseHealth.health);
         Assert.Null(Named("Bomber"));
         Assert.Equal("1", Text("Kills"));
+
+        // Another attackable thing passing by does not end the attack on the base.
+        GameObject farm = Place(3, 1, "Farm");
+        farm.transform.position = enemy.transform.position + Vector3.right;
+        Play("wait 0.1");
+        farm.transform.position = new Vector3(0, 0, -6.5f);
+        Play("wait 1.5");
+        Assert.Equal(82, baseHealth.health);
     }
 
     [Fact]
