@@ -420,8 +420,7 @@ public class CraftingDronePlacement : MonoBehaviour
         if(hh.maxHealth != 0){missingHealthPercentage = (float)(hh.maxHealth - hh.health)/hh.maxHealth;}
         // Rounds up so any damage costs at least 1, e.g. 30 of 100 missing, multiplier 0.5 and 225
         // invested gives ceil(33.75) = 34.
-        totalCost = Mathf.CeilToInt(missingHealthPercentage * repairCostMultiplier * totalCost);
-        selectionRepairCost = Mathf.FloorToInt(totalCost);
+        selectionRepairCost = Mathf.CeilToInt(missingHealthPercentage * repairCostMultiplier * totalCost);
     }
     private void SellSelection()
     {

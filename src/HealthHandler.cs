@@ -99,7 +99,7 @@ public class HealthHandler : MonoBehaviour
             {
                 // Shown only while hurt but alive.
                 hb.gameObject.SetActive(health < maxHealth & health > 0);
-                hb.UpdateSlider((float)health / (float)maxHealth);
+                hb.UpdateSlider((float)health / maxHealth);
             }
         }
     }
@@ -118,7 +118,7 @@ public class HealthHandler : MonoBehaviour
             if (hasHealthBar)
             {
                 hb.gameObject.SetActive(health < maxHealth & health > 0);
-                hb.UpdateSlider((float)health / (float)maxHealth);
+                hb.UpdateSlider((float)health / maxHealth);
             }
         }
     }

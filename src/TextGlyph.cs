@@ -53,9 +53,6 @@ public class TextGlyph : MonoBehaviour
         script.moneyAmount = amount;
 
         glyphToInstantiate.SetActive(true);
-
-        script.glyphType = glyphType;
-
     }
     private void Start()
     {
