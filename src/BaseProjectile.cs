@@ -120,15 +120,15 @@ public class BaseProjectile : MonoBehaviour
         if (damageExplosion != null)
         {
             GameObject explosionVisual = Instantiate(damageExplosion, this.transform.position, Quaternion.identity);
-            HealthAugmentAura temp;
-            if (explosionVisual.TryGetComponent(out temp))
+            HealthAugmentAura aura;
+            if (explosionVisual.TryGetComponent(out aura))
             {
                 explosionVisual.transform.localScale = Vector3.one * explosionRadius;
-                if (!temp.constantDamage)
+                if (!aura.constantDamage)
                 {
-                    temp.pulseHealthChangeAmmount = -damage;
+                    aura.pulseHealthChangeAmmount = -damage;
                 }
-                temp.hittableLayers = collisionMask;
+                aura.hittableLayers = collisionMask;
                 // Spawning an aura costs one more pen, so an explosive shot needs a pen of at
                 // least 1 to survive its first hit.
                 pen--;
