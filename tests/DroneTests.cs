@@ -4,8 +4,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 5 to 12: the drone's flight, firing, tower menu, placing, upgrading, selling, repairing
-/// and the crafting materials.
+/// The drone's flight, firing, tower menu, placing, upgrading, selling, repairing and the
+/// crafting materials.
 /// </summary>
 public class DroneTests : GameTest
 {

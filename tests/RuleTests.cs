@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The rules the jobs rest on: budgets, stats, timers, strides, the sound queue, projectiles and
+/// The rules the game rests on: budgets, stats, timers, strides, the sound queue, projectiles and
 /// collectibles.
 /// </summary>
 public class RuleTests : GameTest

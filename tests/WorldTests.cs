@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 13 to 20: the towers, the enemies, health, losing and audio.
+/// The towers, the enemies, health, losing and audio.
 /// </summary>
 public class WorldTests : GameTest
 {
